@@ -109,6 +109,143 @@ namespace JTXDesktopSteps
             }
         }
 
+        /// <summary>
+        /// Opens the job's map in the map application, prepared by the JTX extension with the
+        /// step's options. Unless nowait is given, it then waits for the application to close and
+        /// stores the map back to the job, or to the shared folder. Returns 1 when the map was
+        /// launched; an error shows its message and returns ExitOnError's -1.
+        /// </summary>
+        public int Execute(int jobID, int stepID, ref object[] argv, ref IJTXCustomStepFeedback ipFeedback)
+        {
+            string value = null;
+            double aoiFactor = 1.0;
+            if (StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.AOIFactor], true, out value))
+                Double.TryParse(value, out aoiFactor);
+            bool noZoomAOI = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.NoZoomAOI], true, out value);
+            bool noRepoint = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.NoRepoint], true, out value);
+            bool changeVersionOnly = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.ChangeVersionOnly], true, out value);
+            bool noChangeVersion = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.NoChangeVersion], true, out value);
+            bool switchDataWorkspace = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.SwitchDataWorkspace], true, out value);
+            bool noSaveMXD = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.NoSaveMXD], true, out value);
+            bool clipToAOI = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.ClipToAOI], true, out value);
+            bool noShowAOI = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.NoShowAOI], true, out value);
+            bool useExisting = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.UseExistingAM], true, out value);
+            bool noWait = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.NoWaitAM], true, out value);
+            bool noFireEvents = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.NoFireEvents], true, out value);
+            m_bStoreTAHistory = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.StoreTAHistory], true, out value);
+            string sharepath = null;
+            StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.MXDFolder], true, out sharepath);
+            string altpath = null;
+            StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.MXD], true, out altpath);
+            string guid = null;
+            StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.GUID], true, out guid);
+            string[] taWorkflows;
+            StepUtilities.GetArguments(ref argv, m_expectedArgs[Args.TAW], true, out taWorkflows);
+
+            IJTXJob job = m_database.JobManager.GetJob(jobID);
+            string mxdsource = null;
+            IApplication app = null;
+
+            m_progressDialog = CreateProgressDialog(3);
+            try
+            {
+                IncrementProgressDialog(m_progressDialog, Resources.ProgressGettingSource);
+                bool isnew;
+                GetMXDSource(job, sharepath, altpath, out isnew, out mxdsource);
+                ValidateMXDAccessibility(new MapDocumentClass(), mxdsource);
+
+                IncrementProgressDialog(m_progressDialog, Resources.ProgressStartingArcMap);
+                // An already running application opens the map itself, and is prepared from its
+                // OpenDocument event. A new one is started on the map.
+                if (useExisting)
+                {
+                    IAppROT appROT = new AppROTClass();
+                    if (appROT.Count > 0)
+                        app = appROT[0] as IApplication;
+                }
+                bool openInRunning = (app != null);
+                if (!openInRunning)
+                    app = StartArcMap(mxdsource);
+                WaitForArcMap(app);
+
+                m_doc = app.Document;
+                m_ext = app.FindExtensionByName(Resources.JobTrackingExtensionName) as IJTXExtension;
+                if (m_ext == null)
+                    throw new Exception(Resources.UnableToEnableJTXExtension);
+
+                // Hand the job and the options to the extension before it prepares the map
+                IJTXExtension4 ext = m_ext as IJTXExtension4;
+                ext.SetValue(Constants.JOB_ID_KEY, jobID);
+                ext.SetValue(Constants.MXD_IS_NEW_KEY, isnew);
+                ext.SetValue(Constants.AOI_FACTOR_KEY, aoiFactor);
+                ext.SetValue(Constants.NO_ZOOM_AOI_KEY, noZoomAOI);
+                ext.SetValue(Constants.NO_SHOW_AOI_KEY, noShowAOI);
+                ext.SetValue(Constants.CLIP_TO_AOI_KEY, clipToAOI);
+                ext.SetValue(Constants.NO_REPOINT_KEY, noRepoint);
+                ext.SetValue(Constants.CHANGE_VERSION_ONLY_KEY, changeVersionOnly);
+                ext.SetValue(Constants.NO_CHANGE_VERSION_KEY, noChangeVersion);
+                ext.SetValue(Constants.SWITCH_DATA_WORKSPACE_KEY, switchDataWorkspace);
+                ext.SetValue(Constants.NO_FIRE_EVENTS_KEY, noFireEvents);
+                ext.SetValue(Constants.TA_WORKFLOWS_KEY, string.Join(";", taWorkflows));
+
+                IncrementProgressDialog(m_progressDialog, Resources.ProgressWaitingArcMap);
+                if (openInRunning)
+                {
+                    m_openDocEventPrepareMXD = new IDocumentEvents_OpenDocumentEventHandler(OnOpenDocPrepareMXD);
+                    ((IDocumentEvents_Event)m_doc).OpenDocument += m_openDocEventPrepareMXD;
+                    app.OpenDocument(mxdsource);
+                }
+                else
+                {
+                    PrepareMXD();
+                }
+
+                if (!string.IsNullOrEmpty(guid))
+                {
+                    UID uid = new UIDClass();
+                    uid.Value = guid;
+                    m_doc.CommandBars.Find(uid, false, false).Execute();
+                }
+            }
+            catch (Exception ex)
+            {
+                m_progressDialog.HideDialog();
+                return ExitOnError(ex.Message);
+            }
+            m_progressDialog.HideDialog();
+
+            if (noWait)
+                return 1;
+
+            try
+            {
+                m_database.LogMessage(5, 500, "Waiting for ArcMap to close");
+                System.Diagnostics.Process.GetProcessById(((IMultiThreadedApplication)app).GetProcessID()).WaitForExit();
+            }
+            catch (ArgumentException)
+            {
+                // The process has already gone
+            }
+
+            if (!noSaveMXD)
+            {
+                try
+                {
+                    if (!string.IsNullOrEmpty(sharepath))
+                        File.Copy(mxdsource, Path.Combine(sharepath, job.MXDName), true);
+                    else
+                        job.StoreMXD(mxdsource);
+                    m_database.LogMessage(5, 500, "Stored the Job MXD from " + mxdsource);
+                }
+                catch (Exception ex)
+                {
+                    return ExitOnError(ex.Message);
+                }
+            }
+
+            return 1;
+        }
+
         #endregion
 
         #region IJTXCustomStepUI Members
@@ -388,7 +525,7 @@ namespace JTXDesktopSteps
 
             if (!System.IO.Directory.Exists(temp))
             {
-                throw new FileNotFoundException(string.Format(Resources.JobsFolderNotFound, temp));
+                throw new FileNotFoundException(string.Format(Resources.JobsFolderNotFound, temp, m_database.Alias));
             }
 
             return temp;
