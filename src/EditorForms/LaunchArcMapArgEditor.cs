@@ -57,7 +57,7 @@ namespace JTXDesktopSteps.EditorForms
             // leaves out AOIFactor when the text is exactly "1", so "1.0" would still be written.
             txtZoomFactor.Text = "1";
             Double f_Factor;
-            if (!StepUtilities.GetArgument(ref argsIn, m_expectedArgs[LaunchArcMap.Args.AOIFactor], true, out f_StrValue))
+            if (StepUtilities.GetArgument(ref argsIn, m_expectedArgs[LaunchArcMap.Args.AOIFactor], true, out f_StrValue))
             {
                 if (Double.TryParse(f_StrValue, out f_Factor))
                     txtZoomFactor.Text = f_Factor.ToString();
@@ -73,11 +73,11 @@ namespace JTXDesktopSteps.EditorForms
 
             // NoRepoint is tested first, and ChangeVersionOnly is read only when that test does
             // not pick No Repoint.
-            if (!StepUtilities.GetArgument(ref argsIn, m_expectedArgs[LaunchArcMap.Args.NoRepoint], true, out f_StrValue))
+            if (StepUtilities.GetArgument(ref argsIn, m_expectedArgs[LaunchArcMap.Args.NoRepoint], true, out f_StrValue))
                 cboRepoint.SelectedItem = Properties.Resources.RepointOptionsNoRepoint;
             else
             {
-                if (!StepUtilities.GetArgument(ref argsIn, m_expectedArgs[LaunchArcMap.Args.ChangeVersionOnly], true, out f_StrValue))
+                if (StepUtilities.GetArgument(ref argsIn, m_expectedArgs[LaunchArcMap.Args.ChangeVersionOnly], true, out f_StrValue))
                     cboRepoint.SelectedItem = Properties.Resources.RepointOptionsFast;
                 else
                     cboRepoint.SelectedItem = Properties.Resources.RepointOptionsFullRepoint;
@@ -100,7 +100,7 @@ namespace JTXDesktopSteps.EditorForms
 
 
 
-            if (!StepUtilities.GetArgument(ref argsIn, m_expectedArgs[LaunchArcMap.Args.MXDFolder], true, out f_StrValue))
+            if (StepUtilities.GetArgument(ref argsIn, m_expectedArgs[LaunchArcMap.Args.MXDFolder], true, out f_StrValue))
             {
                 chkStoreMXDSharedLocation.Checked = true;
                 txtSharedLocation.Text = f_StrValue;
@@ -120,7 +120,7 @@ namespace JTXDesktopSteps.EditorForms
 
 
             }
-            if (!StepUtilities.GetArgument(ref argsIn, m_expectedArgs[LaunchArcMap.Args.MXD], true, out f_StrValue))
+            if (StepUtilities.GetArgument(ref argsIn, m_expectedArgs[LaunchArcMap.Args.MXD], true, out f_StrValue))
             {
 
                 chkUseAlternativeMXD.Checked = true;
@@ -130,7 +130,7 @@ namespace JTXDesktopSteps.EditorForms
 
             }
 
-            if (!StepUtilities.GetArgument(ref argsIn, m_expectedArgs[LaunchArcMap.Args.GUID], true, out f_StrValue))
+            if (StepUtilities.GetArgument(ref argsIn, m_expectedArgs[LaunchArcMap.Args.GUID], true, out f_StrValue))
             {
 
                 chkRunCommand.Checked = true;
