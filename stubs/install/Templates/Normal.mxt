@@ -1,0 +1,2 @@
+MAPDOCUMENT
+title=Normal
