@@ -219,8 +219,11 @@ namespace JTXDesktopSteps
 
             try
             {
+                // Polled, since the application may not be a child of this process
                 m_database.LogMessage(5, 500, "Waiting for ArcMap to close");
-                System.Diagnostics.Process.GetProcessById(((IMultiThreadedApplication)app).GetProcessID()).WaitForExit();
+                System.Diagnostics.Process arcmap = System.Diagnostics.Process.GetProcessById(((IMultiThreadedApplication)app).GetProcessID());
+                while (!arcmap.HasExited)
+                    System.Threading.Thread.Sleep(500);
             }
             catch (ArgumentException)
             {
