@@ -1,7 +1,8 @@
 // Stand-in for the map application (InstallDir\bin\ArcMap.exe "MAP"): a window that shows the map
-// document it opened and ends when it is closed. It registers in the running applications table
-// (AppROTClass) and answers the framework stand-in's calls on a loopback socket: the document, the
-// command bars, the templates and the workflow extension, which prints what it is given and what it
+// document it opened and ends when it is closed (or on Escape). It registers in the running
+// applications table of AppROTClass (a file in the temp folder, so that it needs no library beside
+// it) and answers the framework stand-in's calls on a loopback socket: the document, the command
+// bars, the templates and the workflow extension, which prints what it is given and what it
 // prepares, writes that into the map, and saves the map when the window closes.
 using System;
 using System.Collections.Generic;
@@ -13,7 +14,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
-using ESRI.ArcGIS.Framework;
 
 namespace ArcMapStandIn
 {
@@ -34,6 +34,13 @@ namespace ArcMapStandIn
             Controls.Add(m_view);
             Open(path);
             Shown += (s, e) => m_loaded = true;
+            // Escape closes the window too, for a display without a window manager
+            KeyPreview = true;
+            KeyDown += (s, e) =>
+            {
+                if (e.KeyCode == Keys.Escape)
+                    Close();
+            };
             FormClosing += (s, e) =>
             {
                 if (m_dirty && m_path != null)
@@ -129,8 +136,10 @@ namespace ArcMapStandIn
             var window = new MapWindow(args.Length > 0 ? args[0] : null);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            Directory.CreateDirectory(AppROTClass.Folder);
-            string rotFile = Path.Combine(AppROTClass.Folder, Process.GetCurrentProcess().Id.ToString());
+            // The running applications table of ESRI.ArcGIS.Framework.AppROTClass
+            string rotFolder = Path.Combine(Path.GetTempPath(), "approt");
+            Directory.CreateDirectory(rotFolder);
+            string rotFile = Path.Combine(rotFolder, Process.GetCurrentProcess().Id.ToString());
 
             var thread = new Thread(() =>
             {
