@@ -213,7 +213,7 @@ namespace JTXDesktopSteps.EditorForms
             string strInstallDir = (string)(esriRegKey.GetValue(Constants.ARCGIS_INSTALLDIR_KEY));
             strInstallDir = Path.Combine( strInstallDir, "ArcToolbox\\Toolboxes" );
 
-            if (txtToolbox.Text.ToUpper() == strInstallDir.ToUpper())
+            if (!String.IsNullOrEmpty(txtToolbox.Text) && Path.GetFullPath(Path.GetDirectoryName(txtToolbox.Text)).ToUpper() == Path.GetFullPath(strInstallDir).ToUpper())
             {
                 // We have a simple toolbox in the system area, so just refer to it by name
                 string toolName = Path.GetFileNameWithoutExtension(txtToolbox.Text);
