@@ -28,12 +28,32 @@ namespace JTXDesktopSteps.Tests
             return Path.Combine(to, "database.xml");
         }
 
+        static StringWriter s_output = new StringWriter();
+        static TextWriter s_synchronized = TextWriter.Synchronized(s_output);
+
+        static int s_runs;
+
+        /// <summary>Whether a command after the first given number of them has printed the text yet.</summary>
+        public static bool HasPrinted(string text, int after)
+        {
+            lock (s_synchronized)
+                return s_runs > after && s_output.ToString().Contains(text);
+        }
+
+        public static int Runs { get { return s_runs; } }
+
         /// <summary>The host's output lines for one command.</summary>
         public static string[] Run(string db, params string[] args)
         {
             TextWriter console = Console.Out;
             var output = new StringWriter();
-            Console.SetOut(output);
+            lock (s_synchronized)
+            {
+                s_output = output;
+                s_synchronized = TextWriter.Synchronized(output);
+                s_runs++;
+            }
+            Console.SetOut(s_synchronized);
             try
             {
                 JTXHost.Program.Main(new[] { "--db", db }.Concat(args).ToArray());
@@ -97,30 +117,46 @@ namespace JTXDesktopSteps.Tests
             return output.Trim();
         }
 
-        /// <summary>The window of the map application whose title matches, once it is shown; null after 30 s.</summary>
-        public static string WaitForWindow(string title)
+        static string[] Windows(string title)
         {
-            for (int i = 0; i < 300; i++)
-            {
-                string window = Xdotool("search --name \"" + title + "\"").Split('\n')[0];
-                if (window.Length > 0)
-                    return window;
-                Thread.Sleep(100);
-            }
-            return null;
+            return Xdotool("search --onlyvisible --name \"" + title + "\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
-        /// <summary>Closes the map application's window, as a user would, once it has opened; if it never does, ends the applications so the step returns.</summary>
+        /// <summary>Whether a map application window whose title matches is shown within 30 s.</summary>
+        public static bool WaitForWindow(string title)
+        {
+            for (int i = 0; i < 300 && Windows(title).Length == 0; i++)
+                Thread.Sleep(100);
+            return Windows(title).Length > 0;
+        }
+
+        /// <summary>
+        /// Once the step has launched the map (its progress dialog closed), closes the map
+        /// application's windows whose title matches, as a user would, until none is left; if none
+        /// opens within 30 s, ends the applications so that the step returns.
+        /// </summary>
         public static void CloseWhenShown(string title = "^Map - ")
         {
+            int runs = Host.Runs;
             new Thread(() =>
             {
-                string window = WaitForWindow(title);
-                Thread.Sleep(500);
-                if (window == null)
-                    KillAll();
-                else
-                    Xdotool("key --window " + window + " Escape");
+                bool closed = false;
+                for (int i = 0; i < 300 && !Host.HasPrinted("progress closed", runs); i++)
+                    Thread.Sleep(100);
+                for (int i = 0; i < 300; i++)
+                {
+                    string[] windows = Windows(title);
+                    if (windows.Length == 0 && closed)
+                        return;
+                    foreach (string window in windows)
+                    {
+                        Thread.Sleep(300);
+                        Xdotool("key --window " + window + " Escape");
+                        closed = true;
+                    }
+                    Thread.Sleep(100);
+                }
+                KillAll();
             }) { IsBackground = true }.Start();
         }
 

@@ -64,7 +64,7 @@ namespace JTXDesktopSteps.Tests
         public void UseExistingOpensTheMapInTheRunningApplicationAndNoSaveKeepsTheStoredMap()
         {
             Assert.Equal("return: 1", Host.Run(m_db, "run", "LaunchArcMap", "3", "/nowait").Last());
-            Assert.NotNull(MapApplication.WaitForWindow("Job_3.mxd"));
+            Assert.True(MapApplication.WaitForWindow("Job_3.mxd"));
             string before = StoredMap(1);
 
             MapApplication.CloseWhenShown("Job_1.mxd");
@@ -82,7 +82,7 @@ namespace JTXDesktopSteps.Tests
             database.Root.Add(new XElement("map", new XAttribute("name", "Broken"), "MAPDOCUMENT\ntitle=Broken\nrepoint=fail\n"));
             database.Save(m_db);
             Assert.Equal("return: 1", Host.Run(m_db, "run", "LaunchArcMap", "3", "/nowait").Last());
-            Assert.NotNull(MapApplication.WaitForWindow("Job_3.mxd"));
+            Assert.True(MapApplication.WaitForWindow("Job_3.mxd"));
 
             // Only the blank document's window closes, so the run returns only once it was shown
             MapApplication.CloseWhenShown("Map - Untitled");
