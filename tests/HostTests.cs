@@ -103,15 +103,16 @@ namespace JTXDesktopSteps.Tests
         }
 
         [Fact]
-        public void RegisterListsTheStepsAndUnregisterRemovesThem()
+        public void RegisterAddsTheStepsAndUnregisterRemovesThem()
         {
             string db = Host.Sample();
+            Host.Run(db, "unregister");
             string[] registered = Host.Run(db, "register");
-            Assert.Contains(registered, l => l.Contains("JTXDesktopSteps.LaunchArcMap {F938CA92"));
-            Assert.Contains(registered, l => l.Contains("JTXDesktopSteps.DefineAOI"));
-            Assert.DoesNotContain(registered, l => l.Contains("CallJTXServer"));
+            Assert.Contains("registered JTXDesktopSteps.LaunchArcMap {F938CA92-4DB1-421A-BD8E-3E39FBEFDB64}", registered);
+            Assert.Equal(4, registered.Length);
 
-            Assert.Equal(new[] { "registered steps:" }, Host.Run(db, "unregister"));
+            Assert.Equal(registered.Select(l => l.Replace("registered ", "removed ")), Host.Run(db, "unregister"));
+            Assert.Empty(Host.Run(db, "unregister"));
         }
     }
 }

@@ -35,7 +35,7 @@ namespace ESRI.ArcGIS.JTX.Utilities
     public static class JTXUtilities
     {
         /// <summary>regKey is HKEY_CLASSES_ROOT\CLSID\{guid}, as the framework hands it in.</summary>
-        static string CategoryKey(string regKey)
+        public static string CategoryKey(string regKey)
         {
             string clsid = regKey.Substring(regKey.LastIndexOf('\\') + 1);
             return @"SOFTWARE\Classes\CLSID\" + clsid + @"\Implemented Categories\" + Constants.CUSTOM_STEP_CATEGORY;

@@ -159,7 +159,7 @@ namespace JTXHost
             return 2;
         }
 
-        /// <summary>Calls each class's COM (un)registration function, as the framework does, and lists the registered steps.</summary>
+        /// <summary>Calls each class's COM (un)registration function, as the framework does, and prints the steps that it registered or removed.</summary>
         static int Register(bool register)
         {
             Type attribute = register ? typeof(ComRegisterFunctionAttribute) : typeof(ComUnregisterFunctionAttribute);
@@ -167,20 +167,22 @@ namespace JTXHost
             {
                 MethodInfo method = type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
                     .FirstOrDefault(m => m.IsDefined(attribute, false));
-                if (method != null)
-                    method.Invoke(null, new object[] { @"HKEY_CLASSES_ROOT\CLSID\{" + type.GUID.ToString().ToUpper() + "}" });
-            }
-            Console.WriteLine("registered steps:");
-            foreach (Type type in Steps.GetTypes().Where(t => t.IsDefined(typeof(GuidAttribute), false)))
-            {
-                string key = @"SOFTWARE\Classes\CLSID\{" + type.GUID.ToString().ToUpper() + @"}\Implemented Categories\" + Constants.CUSTOM_STEP_CATEGORY;
-                using (RegistryKey found = Registry.LocalMachine.OpenSubKey(key))
-                {
-                    if (found != null)
-                        Console.WriteLine("  " + type.FullName + " {" + type.GUID.ToString().ToUpper() + "}");
-                }
+                if (method == null)
+                    continue;
+                string regKey = @"HKEY_CLASSES_ROOT\CLSID\{" + type.GUID.ToString().ToUpper() + "}";
+                bool before = IsRegistered(regKey);
+                method.Invoke(null, new object[] { regKey });
+                bool after = IsRegistered(regKey);
+                if (after != before)
+                    Console.WriteLine((after ? "registered " : "removed ") + type.FullName + " {" + type.GUID.ToString().ToUpper() + "}");
             }
             return 0;
+        }
+
+        static bool IsRegistered(string regKey)
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(JTXUtilities.CategoryKey(regKey)))
+                return key != null;
         }
 
         class PrintingLog : IJTXLogUtilities
