@@ -119,10 +119,13 @@ namespace ESRI.ArcGIS.JTXUI.Forms
 
         public DialogResult ShowDialog(IJTXJob job)
         {
-            Text = "Job " + job.Name;
-            m_list.Items.Add("Name: " + job.Name);
-            foreach (KeyValuePair<string, string> property in job.ExtendedProperties)
-                m_list.Items.Add(property.Key + ": " + property.Value);
+            if (job != null)
+            {
+                Text = "Job " + job.Name;
+                m_list.Items.Add("Name: " + job.Name);
+                foreach (KeyValuePair<string, string> property in job.ExtendedProperties)
+                    m_list.Items.Add(property.Key + ": " + property.Value);
+            }
             return ShowDialog();
         }
     }
