@@ -118,9 +118,11 @@ namespace JTXDesktopSteps
         public int Execute(int jobID, int stepID, ref object[] argv, ref IJTXCustomStepFeedback ipFeedback)
         {
             string value = null;
+            // The zoom factor stays 1 when it is absent or does not parse, as in the editor
             double aoiFactor = 1.0;
-            if (StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.AOIFactor], true, out value))
-                Double.TryParse(value, out aoiFactor);
+            double parsedFactor;
+            if (StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.AOIFactor], true, out value) && Double.TryParse(value, out parsedFactor))
+                aoiFactor = parsedFactor;
             bool noZoomAOI = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.NoZoomAOI], true, out value);
             bool noRepoint = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.NoRepoint], true, out value);
             bool changeVersionOnly = StepUtilities.GetArgument(ref argv, m_expectedArgs[Args.ChangeVersionOnly], true, out value);
