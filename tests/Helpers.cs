@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,10 +15,10 @@ namespace JTXDesktopSteps.Tests
     /// <summary>Runs the host program in this process, on a copy of the sample database.</summary>
     static class Host
     {
-        /// <summary>A fresh copy of stubs/sample; returns its database file.</summary>
-        public static string Sample()
+        /// <summary>A fresh copy of a folder of stubs/ in the temp folder; returns the copy.</summary>
+        public static string CopyOfStubs(string folder)
         {
-            string from = Path.Combine(JTXHost.Program.StubsFolder, "sample");
+            string from = Path.Combine(JTXHost.Program.StubsFolder, folder);
             string to = Path.Combine(Path.GetTempPath(), "jtxtest-" + Guid.NewGuid().ToString("N"));
             foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
             {
@@ -25,7 +26,19 @@ namespace JTXDesktopSteps.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target);
             }
-            return Path.Combine(to, "database.xml");
+            return to;
+        }
+
+        /// <summary>A fresh copy of stubs/sample; returns its database file.</summary>
+        public static string Sample()
+        {
+            return Path.Combine(CopyOfStubs("sample"), "database.xml");
+        }
+
+        /// <summary>A job's element in the database file as it was saved.</summary>
+        public static XElement Job(string db, int id)
+        {
+            return XDocument.Load(db).Root.Elements("job").Single(e => (int)e.Attribute("id") == id);
         }
 
         static StringWriter s_output = new StringWriter();

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using System.Xml.Linq;
 using ESRI.ArcGIS.JTXUI.Forms;
 using Xunit;
 
@@ -13,7 +12,7 @@ namespace JTXDesktopSteps.Tests
 
         string StoredAOI(int job)
         {
-            return (string)XDocument.Load(m_db).Root.Elements("job").Single(e => (int)e.Attribute("id") == job).Element("aoi");
+            return (string)Host.Job(m_db, job).Element("aoi");
         }
 
         static void EnterPolygons(string polygons, string button)

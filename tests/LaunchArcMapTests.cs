@@ -17,7 +17,7 @@ namespace JTXDesktopSteps.Tests
 
         string StoredMap(int job)
         {
-            return (string)XDocument.Load(m_db).Root.Elements("job").Single(e => (int)e.Attribute("id") == job).Element("mxd");
+            return (string)Host.Job(m_db, job).Element("mxd");
         }
 
         string JobMap(int job)

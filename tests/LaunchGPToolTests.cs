@@ -75,7 +75,7 @@ namespace JTXDesktopSteps.Tests
                 Host.Run(m_db, "run", "LaunchGPTool", "2", "/toolboxpath:" + custom, "/tool:Export Report", "/param:format:DOCX"));
 
             Host.Run(m_db, "run", "LaunchGPTool", "2", "/toolbox:Analysis", "/tool:Clip", "/param:Clip Features:lots", "/attach");
-            XElement attachment = XDocument.Load(m_db).Root.Elements("job").Single(e => (int)e.Attribute("id") == 2).Element("attachment");
+            XElement attachment = Host.Job(m_db, 2).Element("attachment");
             Assert.Equal("Clip_2.log", (string)attachment.Attribute("name"));
             Assert.Contains("ran with in_features=roads, clip_features=lots, out_feature_class=roads_clip", attachment.Value);
         }

@@ -15,7 +15,7 @@ namespace JTXDesktopSteps.Tests
     public class ReplicationTests : IDisposable
     {
         readonly string m_db = Host.Sample();
-        readonly string m_data = Path.Combine(Path.GetTempPath(), "jtxserver-" + Guid.NewGuid().ToString("N"));
+        readonly string m_data = Host.CopyOfStubs("server-data");
         readonly string m_url;
         readonly Process m_server;
 
@@ -34,16 +34,9 @@ namespace JTXDesktopSteps.Tests
             return port;
         }
 
-        /// <summary>Starts the replacement server on a copy of its sample data folder.</summary>
+        /// <summary>Starts the replacement server on a copy of its sample data folder (m_data).</summary>
         public ReplicationTests()
         {
-            string sample = Path.Combine(JTXHost.Program.StubsFolder, "server-data");
-            foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
-            {
-                string target = Path.Combine(m_data, file.Substring(sample.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
             int port = FreePort();
             m_url = "http://127.0.0.1:" + port + "/";
             string exe = Path.Combine(JTXHost.Program.StubsFolder, "Server", "bin", "JTXServer.exe");
