@@ -95,7 +95,7 @@ namespace JTXHost
                 case "unregister":
                     return Register(command == "register");
                 case "describe":
-                    Console.Write(((IJTXCustomStep)Activator.CreateInstance(Steps.GetType("JTXDesktopSteps." + args[0], true))).ArgumentDescriptions);
+                    Console.Write(CreateStep(args[0], database).ArgumentDescriptions);
                     return 0;
                 case "validate":
                 {
