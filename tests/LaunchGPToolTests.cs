@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -41,6 +42,14 @@ namespace JTXDesktopSteps.Tests
             Assert.Equal(new[] { "Spatial Analyst" }, licences);
             Assert.True(attach);
             Assert.Equal(new[] { "/toolbox:Analysis", "/tool:Buffer", "/attach", "/license:26", "/param:buffer_distance:25 Meters" }, lines);
+
+            // A saved toolbox that can no longer be opened: the error shows, and OK keeps what was saved.
+            string moved = Path.Combine(Path.GetDirectoryName(m_db), "Moved.tbx");
+            Func<string> message = Gui.OnMessageBox();
+            Gui.OnForm<LaunchGPToolArgEditor>(form => Gui.Click(form, "cmdOK"));
+            Assert.Equal(new[] { "/toolboxpath:" + moved, "/tool:Buffer", "/param:buffer_distance:25 Meters" },
+                Host.Run(m_db, "edit", "LaunchGPTool", "/toolboxpath:" + moved, "/tool:Buffer", "/param:buffer_distance:25 Meters"));
+            Assert.Equal("Could not retrieve Geoprocessing Tool from toolbox configured", message());
         }
 
         [Fact]

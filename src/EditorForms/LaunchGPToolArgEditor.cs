@@ -60,8 +60,8 @@ namespace JTXDesktopSteps.EditorForms
                 strTool = strValue;
             }
 
-            // A tool is loaded only when a tool name is given. Any load error is swallowed, so the
-            // dialog opens with empty toolbox and tool boxes.
+            // A tool is loaded only when a tool name is given. A load error is shown, and the
+            // dialog opens with the saved toolbox, tool and parameter values.
             if (String.IsNullOrEmpty(strTool) == false)
             {
                 try
@@ -71,17 +71,21 @@ namespace JTXDesktopSteps.EditorForms
                     // Load all of the arguments needed for the tool
                     LoadParameters(m_pCurrentTool.ParameterInfo, argsIn);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message);
+
+                    // The saved parameter values are listed as they are, so OK keeps them too.
+                    string[] argParams, argValues;
+                    StepUtilities.GetDoubleArguments(ref argsIn, "param", true, out argParams, out argValues);
+                    for (int i = 0; i < argParams.Length; i++)
+                        gridParameters.Rows.Add(argParams[i], argValues[i]);
                 }
 
-                // The text boxes are filled only when the tool resolved, so they never name a tool
-                // that could not be opened.
-                if (m_pCurrentTool != null)
-                {
-                    txtToolbox.Text = strToolboxPath;
-                    txtTool.Text = strTool;
-                }
+                // The text boxes are filled even when the tool could not be opened, so OK keeps the
+                // saved toolbox and tool.
+                txtToolbox.Text = strToolboxPath;
+                txtTool.Text = strTool;
             }
 
             // Now load extensions (other than the default)
