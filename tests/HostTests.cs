@@ -65,8 +65,13 @@ namespace JTXDesktopSteps.Tests
             Assert.Empty(Host.Run(db, "edit", "LaunchArcMap"));
             Assert.Equal("Full Repoint", repoint);
 
-            Gui.OnForm<LaunchArcMapArgEditor>(form => Gui.Click(form, "cmdCancel"));
+            Gui.OnForm<LaunchArcMapArgEditor>(form =>
+            {
+                repoint = Gui.Find<ComboBox>(form, "cboRepoint").SelectedItem;
+                Gui.Click(form, "cmdCancel");
+            });
             Assert.Equal(new[] { "/norepoint", "/nowait" }, Host.Run(db, "edit", "LaunchArcMap", "/norepoint", "/nowait"));
+            Assert.Equal("No Repoint", repoint);
         }
 
         [Fact]
