@@ -383,10 +383,11 @@ namespace JTXDesktopSteps
                 {
                     UID uid = new UIDClass();
                     uid.Value = "ESRI.ArcGIS.JTXExt.JtxToolbar";
-                    // Find throwing is taken to mean the extension is not loaded yet. Any
-                    // successful call ends the wait, whatever it returns.
-                    cmdBarsTemp.Find(uid, false, false);
-                    waiting = false;
+                    // Find throwing or returning no item is taken to mean the extension is not
+                    // loaded yet. Only a found toolbar ends the wait.
+                    waiting = cmdBarsTemp.Find(uid, false, false) == null;
+                    if (waiting)
+                        System.Threading.Thread.Sleep(500);
                 }
                 catch
                 {
