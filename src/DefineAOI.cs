@@ -116,6 +116,7 @@ namespace JTXDesktopSteps
                 {
                     ipJob.AOIExtent = pList[0];
                     ipJob.Store();
+                    form.Dispose();
 
                     // The restore also happens on the failure path below, so the process does not
                     // stay in the Bin directory whether or not an AOI was saved.
@@ -138,6 +139,7 @@ namespace JTXDesktopSteps
                 m_bRestoreWorkingDir = false;
             }
 
+            form.Dispose();
             return 0;
 		}
 		
@@ -176,6 +178,7 @@ namespace JTXDesktopSteps
 				if (jtxRegKey != null)
 				{
 					string jtxInstallDir = (string)(jtxRegKey.GetValue(Constants.INSTALLDIR_KEY));
+					jtxRegKey.Close();
 
 					// This will be one level above the right directory, that's why we have the "Bin"
 					string neededDir = Path.Combine(jtxInstallDir, "Bin");
