@@ -51,9 +51,10 @@ namespace JTXDesktopSteps
 
 		public CallJTXServer()
 		{
+			RegistryKey localKey = null;
 			try
 			{
-				RegistryKey localKey = Registry.LocalMachine.OpenSubKey( Constants.LOCALMACHINE_JTX_KEY );
+				localKey = Registry.LocalMachine.OpenSubKey( Constants.LOCALMACHINE_JTX_KEY );
 				
 				// If the key doesn't exist, it means the machine is unconfigured, so just leave the settings
 				// at their current values. 
@@ -69,6 +70,11 @@ namespace JTXDesktopSteps
 			{
 				// Reapplies the default, since a failed read may leave nothing else set.
 				m_replicationTimeout = 18000000;
+			}
+			finally
+			{
+				if (localKey != null)
+					localKey.Close();
 			}
 		}
 
