@@ -126,24 +126,29 @@ namespace JTXDesktopSteps
             if (!ConfigurationCache.IsInitialized)
                 ConfigurationCache.InitializeCache(m_ipDatabase);
 
-            frmShowSubpanel dialog = new frmShowSubpanel(frmShowSubpanel.jtxJobPanelType.jtxJobPanelExtendedProperties);
-            dialog.Attach(jtxApplicationSink);
-
             int returnValue = 0;
-            // Only an OK result gives 1. Cancel, closing the window or any other result leaves 0.
-            if (dialog.ShowDialog(job) == DialogResult.OK)
-                returnValue = 1;
-
-            // Reached only if the dialog returns normally. An exception from GetJob, Attach or
-            // ShowDialog leaves the process in the Bin folder.
-            if (m_bRestoreWorkingDir)
+            try
             {
-                //Restore the working directory
-                Directory.SetCurrentDirectory(m_strOrigWorkingDir);
-                Environment.CurrentDirectory = m_strOrigWorkingDir;
-                // Cleared after one restore. Later Execute calls on this instance run in whatever
-                // directory is current and do not restore again unless OnCreate runs again.
-                m_bRestoreWorkingDir = false;
+                frmShowSubpanel dialog = new frmShowSubpanel(frmShowSubpanel.jtxJobPanelType.jtxJobPanelExtendedProperties);
+                dialog.Attach(jtxApplicationSink);
+
+                // Only an OK result gives 1. Cancel, closing the window or any other result leaves 0.
+                if (dialog.ShowDialog(job) == DialogResult.OK)
+                    returnValue = 1;
+            }
+            finally
+            {
+                // Also reached when Attach or ShowDialog throws, so the process does not stay in
+                // the Bin folder.
+                if (m_bRestoreWorkingDir)
+                {
+                    //Restore the working directory
+                    Directory.SetCurrentDirectory(m_strOrigWorkingDir);
+                    Environment.CurrentDirectory = m_strOrigWorkingDir;
+                    // Cleared after one restore. Later Execute calls on this instance run in whatever
+                    // directory is current and do not restore again unless OnCreate runs again.
+                    m_bRestoreWorkingDir = false;
+                }
             }
 
             return returnValue;
@@ -184,6 +189,7 @@ namespace JTXDesktopSteps
                 if (rkJTX != null)
                 {
                     string installDir = (string)rkJTX.GetValue(Constants.INSTALLDIR_KEY);
+                    rkJTX.Close();
                     // Whether a value was found under Constants.INSTALLDIR_KEY is not checked
                     // before it is combined.
                     string strNewWorkingDir = System.IO.Path.Combine(installDir, "Bin");
