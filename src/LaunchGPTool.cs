@@ -74,6 +74,7 @@ namespace JTXDesktopSteps
                 // A bare toolbox name lives in the system toolbox folder
                 RegistryKey esriRegKey = Registry.LocalMachine.OpenSubKey(Constants.SOFTWARE_ARCGIS_KEY);
                 string strInstallDir = (string)(esriRegKey.GetValue(Constants.ARCGIS_INSTALLDIR_KEY));
+                esriRegKey.Close();
                 strToolboxPath = Path.Combine(Path.Combine(strInstallDir, "ArcToolbox\\Toolboxes"), strValue + ".tbx");
             }
 
@@ -94,6 +95,7 @@ namespace JTXDesktopSteps
             string[] licenses;
             StepUtilities.GetArguments(ref argv, "license", true, out licenses);
             IAoInitialize aoInit = null;
+            global::LaunchGPTool.ExtensionCodes codes = new global::LaunchGPTool.ExtensionCodes();
             foreach (string license in licenses)
             {
                 int code;
@@ -101,7 +103,7 @@ namespace JTXDesktopSteps
                     return Fail(ipFeedback, Resources.InvalidLicenseCode);
 
                 global::LaunchGPTool.ExtensionCode extension;
-                if (!new global::LaunchGPTool.ExtensionCodes().Codes.TryGetValue((esriLicenseExtensionCode)code, out extension))
+                if (!codes.Codes.TryGetValue((esriLicenseExtensionCode)code, out extension))
                     return Fail(ipFeedback, Resources.UnknownExtension);
 
                 if (aoInit == null)
