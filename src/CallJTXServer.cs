@@ -89,22 +89,22 @@ namespace JTXDesktopSteps
 			
 
 			
-			JTXServer.WMXSO_WMServer wMXSO_WMServer = new JTXServer.WMXSO_WMServer();
-			wMXSO_WMServer.Url = strServerURL;
-			wMXSO_WMServer.Timeout = m_replicationTimeout;
-			JTXServer.JTXCaller jTXCaller = new JTXServer.JTXCaller();
+			JTXServer.WMXSO_WMServer service = new JTXServer.WMXSO_WMServer();
+			service.Url = strServerURL;
+			service.Timeout = m_replicationTimeout;
+			JTXServer.JTXCaller caller = new JTXServer.JTXCaller();
 			// The server sees the workflow system user, falling back to the Windows login name
 			// when that is null or empty.
-			jTXCaller.Username = ConfigurationCache.GetCurrentSystemUser();
-            if (string.IsNullOrEmpty(jTXCaller.Username))
-				jTXCaller.Username = System.Environment.UserName;
+			caller.Username = ConfigurationCache.GetCurrentSystemUser();
+            if (string.IsNullOrEmpty(caller.Username))
+				caller.Username = System.Environment.UserName;
 
 			string ret = "";
 			try
             {
-                if (m_ipLog != null) m_ipLog.LogMessage(5, 1000, "CallJTXServer exporting database from " + strServerURL + ", sending username = " + jTXCaller.Username + ", timeout = " + m_replicationTimeout );
+                if (m_ipLog != null) m_ipLog.LogMessage(5, 1000, "CallJTXServer exporting database from " + strServerURL + ", sending username = " + caller.Username + ", timeout = " + m_replicationTimeout );
                 
-                ret = wMXSO_WMServer.ExportDatabase(jTXCaller);
+                ret = service.ExportDatabase(caller);
 
                 if (m_ipLog != null ) m_ipLog.LogMessage(5, 1000, "CallJTXServer finished exporting database from " + strServerURL + ", " +
                                                                     "return JXL length is = " + ret.Length);
@@ -134,20 +134,20 @@ namespace JTXDesktopSteps
 
 
 
-            JTXServer.WMXSO_WMServer wMXSO_WMServer = new JTXServer.WMXSO_WMServer();
-            wMXSO_WMServer.Url = strServerURL;
-            wMXSO_WMServer.Timeout = m_replicationTimeout;
-            JTXServer.JTXCaller jTXCaller = new JTXServer.JTXCaller();
-            jTXCaller.Username = ConfigurationCache.GetCurrentSystemUser();
-            if (string.IsNullOrEmpty(jTXCaller.Username))
-                jTXCaller.Username = System.Environment.UserName;
+            JTXServer.WMXSO_WMServer service = new JTXServer.WMXSO_WMServer();
+            service.Url = strServerURL;
+            service.Timeout = m_replicationTimeout;
+            JTXServer.JTXCaller caller = new JTXServer.JTXCaller();
+            caller.Username = ConfigurationCache.GetCurrentSystemUser();
+            if (string.IsNullOrEmpty(caller.Username))
+                caller.Username = System.Environment.UserName;
 
             string ret = "";
             try
             {
-                if (m_ipLog != null) m_ipLog.LogMessage(5, 1000, "CallJTXServer exporting database from " + strServerURL + " since " + dtSince.ToString() + ", sending username = " + jTXCaller.Username + ", timeout = " + m_replicationTimeout);
+                if (m_ipLog != null) m_ipLog.LogMessage(5, 1000, "CallJTXServer exporting database from " + strServerURL + " since " + dtSince.ToString() + ", sending username = " + caller.Username + ", timeout = " + m_replicationTimeout);
 
-                ret = wMXSO_WMServer.ExportDatabaseSince(dtSince, jTXCaller);
+                ret = service.ExportDatabaseSince(dtSince, caller);
 
                 if (m_ipLog != null) m_ipLog.LogMessage(5, 1000, "CallJTXServer finished exporting since database from " + strServerURL + ", " +
                                                                     "return JXL length is = " + ret.Length);
@@ -174,27 +174,27 @@ namespace JTXDesktopSteps
 			{
 				return DateTime.MinValue;
 			}
-			JTXServer.WMXSO_WMServer wMXSO_WMServer = new JTXServer.WMXSO_WMServer();
-			wMXSO_WMServer.Url = strServerURL;
-			wMXSO_WMServer.Timeout = m_replicationTimeout;
-			JTXServer.JTXCaller jTXCaller = new JTXServer.JTXCaller();
-			jTXCaller.Username = ConfigurationCache.GetCurrentSystemUser();
-            if (string.IsNullOrEmpty(jTXCaller.Username))
-				jTXCaller.Username = System.Environment.UserName;
-			DateTime dateTime = DateTime.MinValue;
+			JTXServer.WMXSO_WMServer service = new JTXServer.WMXSO_WMServer();
+			service.Url = strServerURL;
+			service.Timeout = m_replicationTimeout;
+			JTXServer.JTXCaller caller = new JTXServer.JTXCaller();
+			caller.Username = ConfigurationCache.GetCurrentSystemUser();
+            if (string.IsNullOrEmpty(caller.Username))
+				caller.Username = System.Environment.UserName;
+			DateTime serverTime = DateTime.MinValue;
 			// An empty URL returns plain DateTime.MinValue, while a failed call never reaches the
 			// return. ToUniversalTime treats an Unspecified kind as local and clamps to MinValue
 			// instead of throwing on underflow.
-			DateTime result = dateTime.ToUniversalTime();
+			DateTime result = serverTime.ToUniversalTime();
 			try
 			{
                 if (m_ipLog != null)
                     m_ipLog.LogMessage(5, 1000, "CallJTXServer:ImportDatabase importing JXL of length " + strJXL.Length + "into " + strServerURL + ", Merge = " + bMerge + ", timeout = " + m_replicationTimeout);
 
-                dateTime = wMXSO_WMServer.ImportDatabase(bMerge, strJXL, jTXCaller);
+                serverTime = service.ImportDatabase(bMerge, strJXL, caller);
 
                 // The server's timestamp is normalised to UTC before it is logged and returned.
-                result = dateTime.ToUniversalTime();
+                result = serverTime.ToUniversalTime();
                 if (m_ipLog != null)
                     m_ipLog.LogMessage(5, 1000, "CallJTXServer:ImportDatabase finished importing the JXL into " + strServerURL + "dtResult (UTC) = " + result.ToString());
             }
@@ -217,19 +217,19 @@ namespace JTXDesktopSteps
 			{
 				return 0;
 			}
-			JTXServer.WMXSO_WMServer wMXSO_WMServer = new JTXServer.WMXSO_WMServer();
-			wMXSO_WMServer.Url = strServerURL;
-			wMXSO_WMServer.Timeout = m_replicationTimeout;
-			JTXServer.JTXCaller jTXCaller = new JTXServer.JTXCaller();
-			jTXCaller.Username = ConfigurationCache.GetCurrentSystemUser();
-            if (string.IsNullOrEmpty(jTXCaller.Username))
-				jTXCaller.Username = System.Environment.UserName;
+			JTXServer.WMXSO_WMServer service = new JTXServer.WMXSO_WMServer();
+			service.Url = strServerURL;
+			service.Timeout = m_replicationTimeout;
+			JTXServer.JTXCaller caller = new JTXServer.JTXCaller();
+			caller.Username = ConfigurationCache.GetCurrentSystemUser();
+            if (string.IsNullOrEmpty(caller.Username))
+				caller.Username = System.Environment.UserName;
 			int result = 0;
 			try
 			{
 				// Failures are swallowed with no feedback or log entry. Callers get -1 on failure
 				// and 0 when no URL was given.
-				result = wMXSO_WMServer.DeleteReplicationInfo(jTXCaller);
+				result = service.DeleteReplicationInfo(caller);
 			}
 			catch( Exception )
 			{
@@ -244,42 +244,39 @@ namespace JTXDesktopSteps
 			{
 				return null;
 			}
-			JTXServer.WMXSO_WMServer wMXSO_WMServer = new JTXServer.WMXSO_WMServer();
-			wMXSO_WMServer.Url = strServerURL;
-			wMXSO_WMServer.Timeout = m_replicationTimeout;
-			JTXServer.JTXCaller jTXCaller = new JTXServer.JTXCaller();
-			jTXCaller.Username = ConfigurationCache.GetCurrentSystemUser ();
-            if (string.IsNullOrEmpty(jTXCaller.Username))
-				jTXCaller.Username = System.Environment.UserName;
+			JTXServer.WMXSO_WMServer service = new JTXServer.WMXSO_WMServer();
+			service.Url = strServerURL;
+			service.Timeout = m_replicationTimeout;
+			JTXServer.JTXCaller caller = new JTXServer.JTXCaller();
+			caller.Username = ConfigurationCache.GetCurrentSystemUser ();
+            if (string.IsNullOrEmpty(caller.Username))
+				caller.Username = System.Environment.UserName;
 
-			IJTXReplicationNodeSet iJTXReplicationNodeSet = null;
+			IJTXReplicationNodeSet nodeSet = null;
 			try
 			{
 				if (m_ipLog != null)
 					m_ipLog.LogMessage( 5, 1000, "CallJTXServer:GetReplicationNodes retrieiving replication nodes from " + strServerURL);
-				JTXServer.JTXReplicationNode[] replicationNodes = wMXSO_WMServer.GetReplicationNodes(jTXCaller);
+				JTXServer.JTXReplicationNode[] replicationNodes = service.GetReplicationNodes(caller);
 				if (m_ipLog != null)
 					m_ipLog.LogMessage( 5, 1000, "CallJTXServer:GetReplicationNodes Finished retrieiving " + replicationNodes.GetLength( 0 ) + " nodes..");
 				// The set is only built after the remote call succeeds. Any exception during
 				// conversion is rethrown, so a partly filled set is never returned. An empty URL
 				// returns null rather than an empty set.
-				iJTXReplicationNodeSet = new JTXReplicationNodeSetClass();
-				IJTXReplicationNodeSetEdit iJTXReplicationNodeSetEdit = ( IJTXReplicationNodeSetEdit ) iJTXReplicationNodeSet;
-				JTXServer.JTXReplicationNode[] array = replicationNodes;
-				for( int i = 0; i < array.Length; i++ )
+				nodeSet = new JTXReplicationNodeSetClass();
+				IJTXReplicationNodeSetEdit nodeSetEdit = ( IJTXReplicationNodeSetEdit ) nodeSet;
+				foreach( JTXServer.JTXReplicationNode node in replicationNodes )
 				{
-					JTXServer.JTXReplicationNode jTXReplicationNode = array[i];
-					IJTXReplicationNodeEdit iJTXReplicationNodeEdit = new JTXReplicationNodeClass() as IJTXReplicationNodeEdit;
-					iJTXReplicationNodeEdit.ID = jTXReplicationNode.ID;
-					iJTXReplicationNodeEdit.Name = jTXReplicationNode.Name;
-					iJTXReplicationNodeEdit.ServerURL = jTXReplicationNode.ServerURL;
-					iJTXReplicationNodeEdit.IsParent = jTXReplicationNode.IsParent;
-					iJTXReplicationNodeEdit.IsConnected = jTXReplicationNode.IsConnected;
+					IJTXReplicationNodeEdit nodeEdit = new JTXReplicationNodeClass() as IJTXReplicationNodeEdit;
+					nodeEdit.ID = node.ID;
+					nodeEdit.Name = node.Name;
+					nodeEdit.ServerURL = node.ServerURL;
+					nodeEdit.IsParent = node.IsParent;
+					nodeEdit.IsConnected = node.IsConnected;
 					// A node that has never synchronised has no LastSync, which is mapped to
 					// DateTime.MinValue.
-					iJTXReplicationNodeEdit.LastSync = ( jTXReplicationNode.LastSync.HasValue ? jTXReplicationNode.LastSync.Value : DateTime.MinValue );
-					IJTXReplicationNode value = ( IJTXReplicationNode ) iJTXReplicationNodeEdit;
-					iJTXReplicationNodeSetEdit.Add( value );
+					nodeEdit.LastSync = ( node.LastSync.HasValue ? node.LastSync.Value : DateTime.MinValue );
+					nodeSetEdit.Add( ( IJTXReplicationNode ) nodeEdit );
 				}
 			}
 			catch( Exception ex )
@@ -292,27 +289,26 @@ namespace JTXDesktopSteps
 					m_ipLog.LogMessage( 3, 1000, "CallJTXServer:GetReplicationNodes from " + strServerURL + " caught exception: " + ex.Message );
 				throw ex;
 			}
-			return iJTXReplicationNodeSet;
+			return nodeSet;
 		}
 
 		public int CleanupReplicationOutput( string stServerURL, string stOutputFile )
 		{
-			string strServerURL = stServerURL; 
-			if (string.IsNullOrEmpty( strServerURL ))
+			if (string.IsNullOrEmpty( stServerURL ))
 			{
 				return 0;
 			}
 			int result = 0;
-			JTXServer.WMXSO_WMServer wMXSO_WMServer = new JTXServer.WMXSO_WMServer();
-			wMXSO_WMServer.Url = strServerURL;
-			wMXSO_WMServer.Timeout = m_replicationTimeout;
-			JTXServer.JTXCaller jTXCaller = new JTXServer.JTXCaller();
-			jTXCaller.Username = ConfigurationCache.GetCurrentSystemUser();
-            if (string.IsNullOrEmpty(jTXCaller.Username))
-				jTXCaller.Username = System.Environment.UserName;
+			JTXServer.WMXSO_WMServer service = new JTXServer.WMXSO_WMServer();
+			service.Url = stServerURL;
+			service.Timeout = m_replicationTimeout;
+			JTXServer.JTXCaller caller = new JTXServer.JTXCaller();
+			caller.Username = ConfigurationCache.GetCurrentSystemUser();
+            if (string.IsNullOrEmpty(caller.Username))
+				caller.Username = System.Environment.UserName;
 			try
 			{
-				result = wMXSO_WMServer.CleanupReplicationOutput(stOutputFile, jTXCaller);
+				result = service.CleanupReplicationOutput(stOutputFile, caller);
 			}
 			catch( Exception )
 			{
@@ -329,10 +325,10 @@ namespace JTXDesktopSteps
 			{
 				return 0;
 			}
-			JTXServer.WMXSO_WMServer wMXSO_WMServer = new JTXServer.WMXSO_WMServer();
-			wMXSO_WMServer.Url = strServerURL;
-			JTXServer.JTXCaller jTXCaller = new JTXServer.JTXCaller();
-			jTXCaller.Username = ConfigurationCache.GetCurrentSystemUser();
+			JTXServer.WMXSO_WMServer service = new JTXServer.WMXSO_WMServer();
+			service.Url = strServerURL;
+			JTXServer.JTXCaller caller = new JTXServer.JTXCaller();
+			caller.Username = ConfigurationCache.GetCurrentSystemUser();
 			return 0;
 		}
 
@@ -342,10 +338,10 @@ namespace JTXDesktopSteps
 			{
 				return 0;
 			}
-			JTXServer.WMXSO_WMServer wMXSO_WMServer = new JTXServer.WMXSO_WMServer();
-			wMXSO_WMServer.Url = strServerURL;
-			JTXServer.JTXCaller jTXCaller = new JTXServer.JTXCaller();
-			jTXCaller.Username = ConfigurationCache.GetCurrentSystemUser();
+			JTXServer.WMXSO_WMServer service = new JTXServer.WMXSO_WMServer();
+			service.Url = strServerURL;
+			JTXServer.JTXCaller caller = new JTXServer.JTXCaller();
+			caller.Username = ConfigurationCache.GetCurrentSystemUser();
 			return 0;
 		}
 
