@@ -114,8 +114,6 @@ namespace JTXDesktopSteps
         {
             Dictionary<string, int> dictResponses = TextUtilities.ParseQAResponseStream(strResponses);
 
-            int numResponses = dictResponses.Count;
-
             cboOptions.Items.Clear();
             foreach (KeyValuePair<string, int> entry in dictResponses)
             {
@@ -160,12 +158,9 @@ namespace JTXDesktopSteps
 
             // The note text is returned even when the note panel was hidden.
             pResponse = this.Response;
-            string note = txtNote.Text;
-            pNote = note;
+            pNote = txtNote.Text;
 
-            string response = this.ResponseValue;
-
-            return response;
+            return this.ResponseValue;
         }
 
         #endregion

@@ -106,8 +106,8 @@ namespace JTXDesktopSteps.EditorForms
                 txtSharedLocation.Text = f_StrValue;
             }
 
-            IJTXConfiguration3 f_Configuration2 = m_configuration as IJTXConfiguration3;
-            IJTXMapSet f_MapSet = f_Configuration2.JTXMaps;
+            IJTXConfiguration3 f_Configuration3 = m_configuration as IJTXConfiguration3;
+            IJTXMapSet f_MapSet = f_Configuration3.JTXMaps;
             for (int i = 0; i < f_MapSet.Count; i++)
             {
 

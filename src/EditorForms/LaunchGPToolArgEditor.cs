@@ -48,8 +48,7 @@ namespace JTXDesktopSteps.EditorForms
                 string strInstallDir = (string)(esriRegKey.GetValue(Constants.ARCGIS_INSTALLDIR_KEY));
                 strInstallDir += "\\ArcToolbox\\Toolboxes";
 
-                string strLocation = Path.Combine( strInstallDir, strValue + ".tbx");
-                strToolboxPath = strLocation;
+                strToolboxPath = Path.Combine( strInstallDir, strValue + ".tbx");
             }
 
             string strTool = "";
@@ -112,7 +111,7 @@ namespace JTXDesktopSteps.EditorForms
                         }
                 }
 
-                int pos = chkLicenses.Items.Add(code, bFound);
+                chkLicenses.Items.Add(code, bFound);
             }
 
             // "attach" is a flag argument: its presence alone ticks the box.
