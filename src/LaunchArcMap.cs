@@ -271,7 +271,7 @@ namespace JTXDesktopSteps
             {
                 //called from designer
                 IJTXDatabaseManager dbMgr = new JTXDatabaseManagerClass();
-                database = (IJTXDatabase)dbMgr.GetActiveDatabase(false);
+                database = dbMgr.GetActiveDatabase(false);
             }
             else
             {

@@ -147,7 +147,7 @@ namespace JTXDesktopSteps.EditorForms
                     IGxGPTool pGxGPTool = pGxObj as IGxGPTool;
                     txtToolbox.Text = pGxGPTool.Tool.Toolbox.PathName;
                     txtTool.Text = pGxGPTool.Tool.Name;
-                    m_pCurrentTool = (pGxGPTool.Tool as IGPTool);
+                    m_pCurrentTool = pGxGPTool.Tool;
 
                     // Load all of the arguments needed for the tool
                     LoadParameters(m_pCurrentTool.ParameterInfo, null);
